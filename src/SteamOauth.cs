@@ -46,11 +46,20 @@ namespace Obravel.Authorization.Steam
             // length, which the later checks rely on.
             var ticketSize = (uint) 1024;
             var ticket = new byte[1024];
-            var cubTicketEncrypted = Convert.FromBase64String(accessToken);
+            byte[] cubTicketEncrypted;
+            try
+            {
+                cubTicketEncrypted = Convert.FromBase64String(accessToken);
+            }
+            catch (Exception)
+            {
+                Log.e("SteamOauth: can't decode ticket");
+                return false;
+            }
             uint secret;
             // The uuid field carries the encrypted ticket's byte count, passed as the length
-            // argument.
-            if (!uint.TryParse(uuid, out secret))
+            // argument, so it may not pass the end of the decoded ticket.
+            if (!uint.TryParse(uuid, out secret) || secret > cubTicketEncrypted.Length)
             {
                 Log.e("SteamOauth: can't parse cubTicketEncrypted from {0}", uuid);
                 return false;
