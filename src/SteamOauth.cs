@@ -46,27 +46,27 @@ namespace Obravel.Authorization.Steam
             // length, which the later checks rely on.
             var ticketSize = (uint) 1024;
             var ticket = new byte[1024];
-            byte[] cubTicketEncrypted;
+            byte[] encryptedTicket;
             try
             {
-                cubTicketEncrypted = Convert.FromBase64String(accessToken);
+                encryptedTicket = Convert.FromBase64String(accessToken);
             }
             catch (Exception)
             {
                 Log.e("SteamOauth: can't decode ticket");
                 return false;
             }
-            uint secret;
+            uint encryptedTicketSize;
             // The uuid field carries the encrypted ticket's byte count, passed as the length
             // argument, so it may not pass the end of the decoded ticket.
-            if (!uint.TryParse(uuid, out secret) || secret > cubTicketEncrypted.Length)
+            if (!uint.TryParse(uuid, out encryptedTicketSize) || encryptedTicketSize > encryptedTicket.Length)
             {
                 Log.e("SteamOauth: can't parse cubTicketEncrypted from {0}", uuid);
                 return false;
             }
 
 
-            if (!SteamEncryptedAppTicket.BDecryptTicket(cubTicketEncrypted, secret,
+            if (!SteamEncryptedAppTicket.BDecryptTicket(encryptedTicket, encryptedTicketSize,
                 ticket, ref ticketSize, RguKey, RguKey.Length))
             {
                 Log.e("SteamOauth: Ticket failed to decrypt");
