@@ -80,9 +80,9 @@ namespace Obravel.Authorization.Steam
                 return false;
             }
             //reject tickets issued to another user
-            CSteamID steamID;
-            SteamEncryptedAppTicket.GetTicketSteamID(ticket, ticketSize, out steamID);
-            if (steamId != steamID.m_SteamID)
+            CSteamID ticketSteamId;
+            SteamEncryptedAppTicket.GetTicketSteamID(ticket, ticketSize, out ticketSteamId);
+            if (steamId != ticketSteamId.m_SteamID)
             {
                 Log.e("SteamOauth: Ticket is not for this user: {0}", steamId);
                 return false;
